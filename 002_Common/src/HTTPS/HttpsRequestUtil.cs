@@ -1,0 +1,310 @@
+using System;
+using System.Linq;
+using System.Text.RegularExpressions;
+using Crestron.SimplSharp;
+using Crestron.SimplSharp.CrestronIO;
+using Crestron.SimplSharp.Net.Http;
+using Crestron.SimplSharp.Net.Https;
+using ZENLETIX.SimplSharp.Library.Web.Common;
+
+namespace ZENLETIX.SimplSharp.Library.Web.Https
+{
+    /// <summary>
+    /// A delegate that handles events from responses from HTTPS requests.
+    /// </summary>
+    /// <param name="response">The HTTP response object containing information about the request and result.</param>
+    public delegate void HttpsResponseHandler(HttpResponse response);
+
+    /// <summary>
+    /// Performs HTTPS requests.
+    /// </summary>
+    public class HttpsRequestUtil
+    {
+        #region Methods
+
+        #region Perform Request (Async)
+
+        /// <summary>
+        /// Performs an Asynchronous HTTPS request.
+        /// </summary>
+        /// <param name="request">The HTTPS request.</param>
+        /// <param name="OnHttpResponse">The event handler that will be called when the HTTPS response is received.</param>
+        public static void PerformRequestAsync(HttpsRequest request, HttpResponseHandler OnHttpResponse)
+        {
+            HttpResponse response = new HttpResponse();
+            HttpRequestBriefcase briefcase = new HttpRequestBriefcase();
+
+            briefcase.Callback = OnHttpResponse;
+            briefcase.UserState = request.UserState;
+
+            HttpsClient client = new HttpsClient();
+
+            client.Timeout = 10;
+            client.TimeoutEnabled = true;
+            client.KeepAlive = false;
+            client.AllowAutoRedirect = true;
+            client.HostVerification = true;
+            client.PeerVerification = true;
+
+            try
+            {
+                request.ContentStream = new MemoryStream();
+                StreamWriter wterContent = new StreamWriter(request.ContentStream);
+
+                if (request.Content.Length > 0)
+                {
+                    wterContent.Write(request.Content);
+                    wterContent.Flush();
+                    request.ContentStream.Seek(0, SeekOrigin.Begin);
+                }
+
+                // Async Dispatch
+                client.DispatchAsyncEx(request, OnTransferResponse, briefcase);
+            }
+            catch (HttpException exc)
+            {
+                response.Success = false;
+                response.Code = int.MinValue;
+
+                if (exc.Response != null)
+                    response.Code = exc.Response.Code;
+
+                response.Data = string.Empty;
+                response.ErrorMessage = "HttpsException: [ " + exc.Message + " ]";
+                response.UserState = briefcase.UserState;
+
+                if (OnHttpResponse != null)
+                    OnHttpResponse(response);
+            }
+            catch (Exception exc)
+            {
+                response.Success = false;
+                response.Code = int.MinValue;
+                response.Data = string.Empty;
+                response.ErrorMessage = "Exception: [ " + exc.Message + " ]";
+                response.UserState = briefcase.UserState;
+
+                if (OnHttpResponse != null)
+                    OnHttpResponse(response);
+            }
+        }
+
+        static void OnTransferResponse(HttpsClientResponse response, HTTPS_CALLBACK_ERROR error, Object UserState)
+        {
+            HttpResponse httpResponse = new HttpResponse();
+
+            try
+            {
+                if (error == HTTPS_CALLBACK_ERROR.COMPLETED) // No Errors Reported
+                {
+                    if ((response.Code & 200) == 200) // 200 OK Response
+                    {
+                        using (StreamReader streamReader = new StreamReader(response.ContentStream))
+                        {
+                            httpResponse.Success = true;
+                            httpResponse.Code = response.Code;
+                            httpResponse.Data = streamReader.ReadToEnd();
+                            httpResponse.ErrorMessage = string.Empty;
+
+                            if (UserState is HttpRequestBriefcase)
+                            {
+                                HttpRequestBriefcase briefcase = (HttpRequestBriefcase)UserState;
+
+                                httpResponse.UserState = briefcase.UserState;
+
+                                if (briefcase.Callback != null)
+                                    briefcase.Callback(httpResponse);
+                            }
+                        }
+                    }
+                    else if (response.Code == 100) // 100 Continue Response
+                    {
+                        using (StreamReader streamReader = new StreamReader(response.ContentStream))
+                        {
+                            string strResponse = streamReader.ReadToEnd();
+                            Match match = Regex.Match(strResponse, @"^HTTP\/1.1 (?<responseCode>[0-9]{3}) (?<responseDescription>.+)");
+
+                            if (match.Success)
+                            {
+                                short responseCode = short.Parse(match.Groups["responseCode"].Value);
+
+                                if ((responseCode & 200) == 200) // 200 OK Response
+                                {
+                                    strResponse = strResponse.Substring(strResponse.IndexOf("\r\n\r\n") + "\r\n\r\n".Length);
+
+                                    httpResponse.Success = true;
+                                    httpResponse.Code = responseCode;
+                                    httpResponse.Data = strResponse;
+                                    httpResponse.ErrorMessage = string.Empty;
+                                }
+                                else // Not a 200 OK Response
+                                {
+                                    strResponse = strResponse.Substring(strResponse.IndexOf("\r\n\r\n") + "\r\n\r\n".Length);
+
+                                    httpResponse.Success = false;
+                                    httpResponse.Code = responseCode;
+                                    httpResponse.Data = string.Empty;
+                                    httpResponse.ErrorMessage = strResponse;
+                                }
+
+                                if (UserState is HttpRequestBriefcase)
+                                {
+                                    HttpRequestBriefcase briefcase = (HttpRequestBriefcase)UserState;
+
+                                    httpResponse.UserState = briefcase.UserState;
+
+                                    if (briefcase.Callback != null)
+                                        briefcase.Callback(httpResponse);
+                                }
+                            }
+                        }
+                    }
+                    else // Not a 200 OK or 100 Continue Response
+                    {
+                        using (StreamReader streamReader = new StreamReader(response.ContentStream))
+                        {
+                            httpResponse.Success = false;
+                            httpResponse.Code = response.Code;
+                            httpResponse.Data = string.Empty;
+                            httpResponse.ErrorMessage = streamReader.ReadToEnd();
+
+                            if (UserState is HttpRequestBriefcase)
+                            {
+                                HttpRequestBriefcase briefcase = (HttpRequestBriefcase)UserState;
+
+                                httpResponse.UserState = briefcase.UserState;
+
+                                if (briefcase.Callback != null)
+                                    briefcase.Callback(httpResponse);
+                            }
+                        }
+                    }
+                }
+                else
+                {
+                    httpResponse.Success = false;
+                    httpResponse.Code = response.Code;
+                    httpResponse.Data = string.Empty;
+                    httpResponse.ErrorMessage = string.Format("HTTPS_CALLBACK_ERROR[ {0} ]", error.ToString());
+
+                    if (UserState is HttpRequestBriefcase)
+                    {
+                        HttpRequestBriefcase briefcase = (HttpRequestBriefcase)UserState;
+
+                        httpResponse.UserState = briefcase.UserState;
+
+                        if (briefcase.Callback != null)
+                            briefcase.Callback(httpResponse);
+                    }
+                }
+            }
+            catch (Exception exc)
+            {
+                ErrorLog.Exception("OnTransferResponse.Exception", exc);
+
+                if (UserState is HttpRequestBriefcase)
+                {
+                    HttpRequestBriefcase briefcase = (HttpRequestBriefcase)UserState;
+
+                    httpResponse.Success = false;
+                    httpResponse.Data = string.Empty;
+                    httpResponse.ErrorMessage = string.Format("HTTPS_CALLBACK_ERROR[ {0} ]", exc.Message);
+                    httpResponse.UserState = briefcase.UserState;
+
+                    if (briefcase.Callback != null)
+                        briefcase.Callback(httpResponse);
+                }
+            }
+        }
+
+        #endregion
+
+        #region Perform Request
+
+        /// <summary>
+        /// Performs an HTTP request.
+        /// </summary>
+        /// <param name="request">The HTTP request.</param>
+        public static HttpResponse PerformRequest(HttpsRequest request)
+        {
+            HttpResponse response = new HttpResponse();
+
+            using (HttpsClient client = new HttpsClient())
+            {
+                client.Timeout = 10;
+                client.TimeoutEnabled = true;
+                client.KeepAlive = false;
+                client.AllowAutoRedirect = true;
+                client.HostVerification = true;
+                client.PeerVerification = true;
+
+                try
+                {
+                    using (request.ContentStream = new MemoryStream())
+                    {
+                        using (StreamWriter wterContent = new StreamWriter(request.ContentStream))
+                        {
+                            if (request.Content.Length > 0)
+                            {
+                                wterContent.Write(request.Content);
+                                wterContent.Flush();
+                                request.ContentStream.Seek(0, SeekOrigin.Begin);
+                            }
+
+                            HttpsClientResponse responseResult = client.Dispatch(request);
+
+                            if ((responseResult.Code & 200) == 200)
+                            {
+                                using (StreamReader streamReader = new StreamReader(responseResult.ContentStream))
+                                {
+                                    response.Success = true;
+                                    response.Code = responseResult.Code;
+                                    response.Data = streamReader.ReadToEnd();
+                                    response.ErrorMessage = string.Empty;
+
+                                    return response;
+                                }
+                            }
+
+                            using (StreamReader streamReader = new StreamReader(responseResult.ContentStream))
+                            {
+                                response.Success = false;
+                                response.Code = responseResult.Code;
+                                response.Data = string.Empty;
+                                response.ErrorMessage = streamReader.ReadToEnd();
+
+                                return response;
+                            }
+                        }
+                    }
+                }
+                catch (HttpException exc)
+                {
+                    response.Success = false;
+                    response.Code = int.MinValue;
+
+                    if (exc.Response != null)
+                        response.Code = exc.Response.Code;
+
+                    response.Data = string.Empty;
+                    response.ErrorMessage = "HttpsException: [ " + exc.Message + " ]";
+
+                    return response;
+                }
+                catch (Exception exc)
+                {
+                    response.Success = false;
+                    response.Code = int.MinValue;
+                    response.Data = string.Empty;
+                    response.ErrorMessage = "Exception: [ " + exc.Message + " ]";
+
+                    return response;
+                }
+            }
+        }
+
+        #endregion
+
+        #endregion
+    }
+}

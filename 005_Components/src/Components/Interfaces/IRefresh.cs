@@ -1,0 +1,9 @@
+using Crestron.SimplSharp;
+
+namespace GarveLio.ISAAC.CommLib.Components
+{
+    public interface IRefresh
+    {
+        void Refresh();
+    }
+}

@@ -1,0 +1,55 @@
+using ZENLETIX.SimplSharp.Library.Components;
+using ZENLETIX.SimplSharp.Library.Components.Common;
+using ZENLETIX.SimplSharp.Library.Components.Registration;
+using ZENLETIX.SimplSharp.Library.Components.States;
+using ZENLETIX.SimplSharp.Library.IO.Utilities;
+using ZENLETIX.SimplSharp.Library.Web.Http;
+using GarveLio.ISAAC.CommLib.Events;
+using GarveLio.ISAAC.CommLib.IsaacSupport;
+using GarveLio.ISAAC.CommLib.ProtocolSupport;
+
+namespace GarveLio.ISAAC.CommLib.Components
+{
+    public class SerialVariableComponent : AVariableComponent<string, IsaacInputString>
+    {
+        public SerialVariableComponent() : base()
+        {
+            InputValue = new IsaacInputString();
+        }
+
+        public override string CurrentValue 
+        { 
+            get
+            {
+                try
+                {
+                    return base.LastValue;
+                }
+                catch
+                {
+                    return string.Empty;
+                }
+            }
+        }
+
+        public override void UpdateValue(string value)
+        {
+            InputValue.Value = value;
+        }
+
+        public override bool IsUpdated()
+        {
+            return InputValue.IsUpdated();
+        }
+
+        public override string ProcessValue()
+        {
+            return InputValue.ProcessValue();
+        }
+
+        protected override void CreateVariable()
+        {
+            this.listener.Enqueue(this, GarveLio.ISAAC.CommLib.IsaacSupport.ProtocolUtil.CreateVariable(this.listener.IPAddress, this.listener.ModuleId, this.ExternalRef, this.DisplayName, this.Description, VariableTypes.Serial));
+        }
+    }
+}

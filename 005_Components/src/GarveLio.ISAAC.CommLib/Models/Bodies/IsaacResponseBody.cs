@@ -1,0 +1,7 @@
+namespace GarveLio.ISAAC.CommLib.Models.Bodies
+{
+    // Json deserialized for IIsaacResponse body
+    public abstract class IsaacResponseBody : IIsaacResponse
+    {
+    }
+}

@@ -1,0 +1,16 @@
+using GarveLio.ISAAC.CommLib.Attributes;
+using GarveLio.ISAAC.CommLib.Models.Enumerations;
+using Newtonsoft.Json;
+using System;
+
+namespace GarveLio.ISAAC.CommLib.Models.Bodies
+{
+    public class ScheduleResponseBody : IsaacResponseBody
+    {
+        [JsonProperty("itemId")]
+        public string ItemId { get; set; }
+
+        [JsonProperty("startTime")]
+        public DateTime StartTime { get; set; }
+    }
+}
