@@ -21,7 +21,7 @@ using GarveLio.ISAAC.CommLib.Models.Bodies;
 
 namespace GarveLio.ISAAC.CommLib
 {
-    public class CommandProcessor : ICommUtil<HttpRequest>, IIsaacProcessor
+    public class CommandProcessor : ICommUtil<HttpRequest>, IIsaacProcessor, IDisposable
     {
         #region Constants
         private const ushort PRIORITY_COUNT = 3;

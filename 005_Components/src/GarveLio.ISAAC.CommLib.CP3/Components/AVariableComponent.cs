@@ -13,7 +13,6 @@ using GarveLio.ISAAC.CommLib.ComponentStates;
 using GarveLio.ISAAC.CommLib.Events;
 using GarveLio.ISAAC.CommLib.IsaacSupport;
 using GarveLio.ISAAC.CommLib.Models.Bodies;
-using GarveLio.ISAAC.CommLib.Models.Enumerations;
 using GarveLio.ISAAC.CommLib.ProtocolSupport;
 
 namespace GarveLio.ISAAC.CommLib.Components

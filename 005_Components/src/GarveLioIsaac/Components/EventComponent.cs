@@ -10,7 +10,6 @@ using ZENLETIX.SimplSharp.Library.IO.Utilities;
 using GarveLio.ISAAC.CommLib.ComponentStates;
 using GarveLio.ISAAC.CommLib.Events;
 using ZENLETIX.SimplSharp.Library.Components.Common;
-using ZENLETIX.SimplSharp.Library.Components.Timing;
 using ZENLETIX.SimplSharp.Library.Web.Http;
 using ZENLETIX.SimplSharp.Library.Web.Common;
 using GarveLio.ISAAC.CommLib.IsaacSupport;
@@ -18,7 +17,7 @@ using GarveLio.ISAAC.CommLib.Models.Bodies;
 
 namespace GarveLio.ISAAC.CommLib.Components
 {
-    public class EventComponent : IComponent<HttpRequest, HttpResponse>, IEventComponent, IEventState  
+    public class EventComponent : IComponent<HttpRequest, HttpResponse>, IEventComponent, IEventState, IRefresh, IDisposable
     {
 
         /// <summary>

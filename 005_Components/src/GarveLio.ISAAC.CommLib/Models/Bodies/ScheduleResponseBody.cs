@@ -1,5 +1,3 @@
-using GarveLio.ISAAC.CommLib.Attributes;
-using GarveLio.ISAAC.CommLib.Models.Enumerations;
 using Newtonsoft.Json;
 using System;
 
