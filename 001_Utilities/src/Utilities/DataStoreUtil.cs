@@ -56,6 +56,8 @@ namespace ZENLETIX.SimplSharp.Library.File.Utilities
 								CrestronDataStoreStatic.SetGlobalStringValue(MD5Util.MD5Hash(key), Convert.ToString(value));
 							else if (t == typeof(uint))
 								CrestronDataStoreStatic.SetGlobalUintValue(MD5Util.MD5Hash(key), Convert.ToUInt32(value));
+							else if (t == typeof(ulong))
+								CrestronDataStoreStatic.SetGlobalULongValue(MD5Util.MD5Hash(key), Convert.ToUInt64(value));
 							break;
 					}
 				}
