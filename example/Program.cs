@@ -2,6 +2,7 @@
 // to the console, and turns lines on standard input into the signals a program would send.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Newtonsoft.Json;
 using ZENLETIX.SimplSharp.Library.Web.Http;
 using GarveLio.ISAAC.CommLib;
@@ -15,8 +16,6 @@ namespace Example
 {
     public static class Program
     {
-        const ushort ProcessorId = 1;
-
         public static void Main(string[] args)
         {
             if (args.Length < 2)
@@ -25,82 +24,106 @@ namespace Example
                 return;
             }
 
-            CommandProcessor processor = new CommandProcessor();
-            processor.OnDebugMessage += (s, e) => Console.Write("debug: {0}", e.Payload);
-            processor.OnCommunicationChange += (s, e) => Console.WriteLine("processor communicating {0}", e.Payload);
-            processor.OnInitializationChange += (s, e) => Console.WriteLine("processor initialized {0}", e.Payload);
-            processor.OnReadyState += (s, e) => { Console.WriteLine("ready"); processor.Connect(); };
-            processor.Configure(ProcessorId, args[0], args[1], string.Empty);
-
-            Dictionary<string, object> components = new Dictionary<string, object>();
-            for (int i = 2; i < args.Length; i++)
+            using (Host host = new Host(1, args[0], args[1], args.Skip(2), Console.WriteLine))
             {
-                string[] spec = args[i].Split(new[] { ':' }, 4);
+                string line;
+                while ((line = Console.ReadLine()) != null && host.Handle(line))
+                {
+                }
+            }
+        }
+    }
+
+    /// <summary>
+    /// Creates the processor and the components, prints every event they raise, and acts on input lines.
+    /// </summary>
+    public class Host : IDisposable
+    {
+        public readonly CommandProcessor Processor = new CommandProcessor();
+        readonly Dictionary<string, object> components = new Dictionary<string, object>();
+        readonly Action<string> print;
+
+        public Host(ushort ProcessorId, string Address, string ModuleId, IEnumerable<string> Specs, Action<string> print)
+        {
+            this.print = print;
+            Processor.OnDebugMessage += (s, e) => print("debug: " + e.Payload.TrimEnd());
+            Processor.OnCommunicationChange += (s, e) => print("processor communicating " + e.Payload);
+            Processor.OnInitializationChange += (s, e) => print("processor initialized " + e.Payload);
+            Processor.OnReadyState += (s, e) => { print("ready"); Processor.Connect(); };
+            Processor.Configure(ProcessorId, Address, ModuleId, string.Empty);
+
+            foreach (string arg in Specs)
+            {
+                string[] spec = arg.Split(new[] { ':' }, 4);
                 string name = spec[1];
                 switch (spec[0])
                 {
                     case "analog":
                     case "digital":
                         AnalogVariableComponent analog = spec[0] == "analog" ? new AnalogVariableComponent() : new DigitalVariableComponent();
-                        analog.OnValueChange += (s, e) => Console.WriteLine("variable {0} = {1}", name, analog.CurrentValue);
-                        analog.OnInitializationChange += (s, e) => Console.WriteLine("variable {0} initialized {1}", name, e.Payload);
+                        analog.OnValueChange += (s, e) => print("variable " + name + " = " + analog.CurrentValue);
+                        analog.OnInitializationChange += (s, e) => print("variable " + name + " initialized " + e.Payload + " id " + analog.VariableId);
                         analog.Configure(ProcessorId, name, name, spec[0] + " variable " + name);
                         components[name] = analog;
                         break;
                     case "serial":
                         SerialVariableComponent serial = new SerialVariableComponent();
-                        serial.OnValueChange += (s, e) => Console.WriteLine("variable {0} = {1}", name, serial.CurrentValue);
-                        serial.OnInitializationChange += (s, e) => Console.WriteLine("variable {0} initialized {1}", name, e.Payload);
+                        serial.OnValueChange += (s, e) => print("variable " + name + " = " + serial.CurrentValue);
+                        serial.OnInitializationChange += (s, e) => print("variable " + name + " initialized " + e.Payload + " id " + serial.VariableId);
                         serial.Configure(ProcessorId, name, name, "serial variable " + name);
                         components[name] = serial;
                         break;
                     case "event":
                         EventComponent evt = new EventComponent();
-                        evt.OnEventTrigger += (s, e) => Console.WriteLine("event {0} triggered", name);
-                        evt.OnInitializationChange += (s, e) => Console.WriteLine("event {0} initialized {1}", name, e.Payload);
+                        evt.OnEventTrigger += (s, e) => print("event " + name + " triggered");
+                        evt.OnInitializationChange += (s, e) => print("event " + name + " initialized " + e.Payload);
                         evt.Configure(ProcessorId, name, name, "event " + name);
                         components[name] = evt;
                         break;
                     case "log":
                         LogComponent log = new LogComponent();
-                        log.OnLogSuccess += (s, e) => Console.WriteLine("log {0} submitted", name);
-                        log.OnLogFailure += (s, e) => Console.WriteLine("log {0} failed", name);
-                        log.OnInitializationChange += (s, e) => Console.WriteLine("log {0} initialized {1}", name, e.Payload);
+                        log.OnLogSuccess += (s, e) => print("log " + name + " submitted");
+                        log.OnLogFailure += (s, e) => print("log " + name + " failed");
+                        log.OnInitializationChange += (s, e) => print("log " + name + " initialized " + e.Payload);
                         log.Configure(ProcessorId, name, spec.Length > 2 ? ushort.Parse(spec[2]) : (ushort)0, spec.Length > 3 ? spec[3] : null);
                         components[name] = log;
                         break;
                 }
             }
+        }
 
-            string line;
-            while ((line = Console.ReadLine()) != null)
-            {
-                string[] words = line.Trim().Split(new[] { ' ' }, 3);
-                object target;
-                components.TryGetValue(words.Length > 1 ? words[1] : string.Empty, out target);
+        /// <summary>Acts on one input line; false on quit.</summary>
+        public bool Handle(string line)
+        {
+            string[] words = line.Trim().Split(new[] { ' ' }, 3);
+            object target;
+            components.TryGetValue(words.Length > 1 ? words[1] : string.Empty, out target);
 
-                if (words[0] == "set" && words.Length == 3 && target is AnalogVariableComponent)
-                    ((AnalogVariableComponent)target).UpdateValue(ushort.Parse(words[2]));
-                else if (words[0] == "set" && words.Length == 3 && target is SerialVariableComponent)
-                    ((SerialVariableComponent)target).UpdateValue(words[2]);
-                else if (words[0] == "trigger" && target is EventComponent)
-                    ((EventComponent)target).TriggerEvent();
-                else if (words[0] == "log" && words.Length == 3 && target is LogComponent)
-                    ((LogComponent)target).SubmitLog(words[2]);
-                else if (words[0] == "pin" && words.Length == 3)
-                    new PinCheck(words[1], words[2].Split(' ')[0], (PinAccessTypes)int.Parse(words[2].Split(' ')[1])).Send(processor);
-                else if (words[0] == "disconnect")
-                    processor.Disconnect();
-                else if (words[0] == "connect")
-                    processor.Connect();
-                else if (words[0] == "quit")
-                    break;
-                else
-                    Console.WriteLine("commands: set NAME VALUE | trigger NAME | log KEY TEXT | pin USERID PIN LEVEL | disconnect | connect | quit");
-            }
+            if (words[0] == "set" && words.Length == 3 && target is AnalogVariableComponent)
+                ((AnalogVariableComponent)target).UpdateValue(ushort.Parse(words[2]));
+            else if (words[0] == "set" && words.Length == 3 && target is SerialVariableComponent)
+                ((SerialVariableComponent)target).UpdateValue(words[2]);
+            else if (words[0] == "trigger" && target is EventComponent)
+                ((EventComponent)target).TriggerEvent();
+            else if (words[0] == "log" && words.Length == 3 && target is LogComponent)
+                ((LogComponent)target).SubmitLog(words[2]);
+            else if (words[0] == "pin" && words.Length == 3)
+                new PinCheck(words[1], words[2].Split(' ')[0], (PinAccessTypes)int.Parse(words[2].Split(' ')[1]), print).Send(Processor);
+            else if (words[0] == "disconnect")
+                Processor.Disconnect();
+            else if (words[0] == "connect")
+                Processor.Connect();
+            else if (words[0] == "quit")
+                return false;
+            else
+                print("commands: set NAME VALUE | trigger NAME | log KEY TEXT | pin USERID PIN LEVEL | disconnect | connect | quit");
+            return true;
+        }
 
-            processor.Disconnect();
-            ((IDisposable)processor).Dispose();
+        public void Dispose()
+        {
+            Processor.Disconnect();
+            ((IDisposable)Processor).Dispose();
         }
     }
 
@@ -109,8 +132,11 @@ namespace Example
     /// </summary>
     public class PinCheck : IPinAuthenticationComponent
     {
-        public PinCheck(string UserId, string UserPin, PinAccessTypes PinLevel)
+        readonly Action<string> print;
+
+        public PinCheck(string UserId, string UserPin, PinAccessTypes PinLevel, Action<string> print)
         {
+            this.print = print;
             this.UserId = UserId;
             this.UserPin = UserPin;
             this.PinLevel = PinLevel;
@@ -137,7 +163,7 @@ namespace Example
         public void ProcessAuthenticationResponse(int ResponseCode)
         {
             IsBusy = false;
-            Console.WriteLine("pin {0} {1} ({2})", UserId, ResponseCode == 200 ? "accepted" : "refused", ResponseCode);
+            print("pin " + UserId + " " + (ResponseCode == 200 ? "accepted" : "refused") + " (" + ResponseCode + ")");
         }
     }
 }

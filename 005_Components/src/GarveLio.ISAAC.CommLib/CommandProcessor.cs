@@ -141,7 +141,7 @@ namespace GarveLio.ISAAC.CommLib
 				    {
     					commUtil.GoodResponse();
 					    commUtil.ReceivedHeartbeat();
-					    updateCommunicationChange(true);
+					    updateCommunicationChange(response.Success);
 					}
 					else
 					{
@@ -242,7 +242,7 @@ namespace GarveLio.ISAAC.CommLib
 		        {
 		            foreach (IVariableState var in variableList)
 		            {
-		                if (var != null) var.ProcessVariable(((IsaacResponseResult<VariableInfo>)parsedResponse).Result);
+		                if (var != null && var.GetUniqueId() == ((IsaacResponseResult<VariableInfo>)parsedResponse).Result.GetUniqueId()) var.ProcessVariable(((IsaacResponseResult<VariableInfo>)parsedResponse).Result);
 		            }
 		        }
 		    }
