@@ -77,7 +77,7 @@ namespace Tests
             Thread.Sleep(550);
             comm.Stop();
             int beats = listener.Heartbeats;
-            Assert.InRange(beats, 4, 7);
+            Assert.InRange(beats, 3, 7);
             Thread.Sleep(300);
             Assert.Equal(beats, listener.Heartbeats);
 

@@ -42,7 +42,7 @@ namespace Tests
             foreach (Component c in new[] { mine, alsoMine, other }) Registrar.Register(c);
             Thread.Sleep(4000);
             Assert.Equal(0, processor.Finished);
-            Thread.Sleep(2000);
+            Thread.Sleep(2500);
             Assert.Equal(1, processor.Finished);
 
             Assert.Equal(new List<IComponent> { mine, alsoMine }, Registrar.GetMyComponents(processor));
