@@ -10,11 +10,6 @@ namespace GarveLio.ISAAC.CommLib.IsaacSupport
         private T _Value;
         private bool updated = true;
 
-        public IsaacInputGeneric()
-        {
-            _Value = default(T);
-        }
-
         public T Value
         {
             get { return _Value; }
