@@ -59,19 +59,13 @@ namespace Example
                 switch (spec[0])
                 {
                     case "analog":
+                        Variable(new AnalogVariableComponent(), ProcessorId, spec[0], name);
+                        break;
                     case "digital":
-                        AnalogVariableComponent analog = spec[0] == "analog" ? new AnalogVariableComponent() : new DigitalVariableComponent();
-                        analog.OnValueChange += (s, e) => print("variable " + name + " = " + analog.CurrentValue);
-                        analog.OnInitializationChange += (s, e) => print("variable " + name + " initialized " + e.Payload + " id " + analog.VariableId);
-                        analog.Configure(ProcessorId, name, name, spec[0] + " variable " + name);
-                        components[name] = analog;
+                        Variable(new DigitalVariableComponent(), ProcessorId, spec[0], name);
                         break;
                     case "serial":
-                        SerialVariableComponent serial = new SerialVariableComponent();
-                        serial.OnValueChange += (s, e) => print("variable " + name + " = " + serial.CurrentValue);
-                        serial.OnInitializationChange += (s, e) => print("variable " + name + " initialized " + e.Payload + " id " + serial.VariableId);
-                        serial.Configure(ProcessorId, name, name, "serial variable " + name);
-                        components[name] = serial;
+                        Variable(new SerialVariableComponent(), ProcessorId, spec[0], name);
                         break;
                     case "event":
                         EventComponent evt = new EventComponent();
@@ -90,6 +84,14 @@ namespace Example
                         break;
                 }
             }
+        }
+
+        void Variable<T, I>(AVariableComponent<T, I> variable, ushort ProcessorId, string kind, string name)
+        {
+            variable.OnValueChange += (s, e) => print("variable " + name + " = " + variable.CurrentValue);
+            variable.OnInitializationChange += (s, e) => print("variable " + name + " initialized " + e.Payload + " id " + variable.VariableId);
+            variable.Configure(ProcessorId, name, name, kind + " variable " + name);
+            components[name] = variable;
         }
 
         /// <summary>Acts on one input line; false on quit.</summary>

@@ -14,13 +14,18 @@ namespace Crestron.SimplSharp.CrestronDataStore
 
         private static void Set<T>(string scope, string tag, T value)
         {
-            lock (store) store[scope + "/" + typeof(T).Name + "/" + tag] = value;
+            lock (store) store[Key<T>(scope, tag)] = value;
         }
 
         private static T Get<T>(string scope, string tag)
         {
             object value;
-            lock (store) return store.TryGetValue(scope + "/" + typeof(T).Name + "/" + tag, out value) ? (T)value : default(T);
+            lock (store) return store.TryGetValue(Key<T>(scope, tag), out value) ? (T)value : default(T);
+        }
+
+        private static string Key<T>(string scope, string tag)
+        {
+            return scope + "/" + typeof(T).Name + "/" + tag;
         }
 
         public static void SetLocalBoolValue(string tag, bool value) { Set("local", tag, value); }

@@ -17,15 +17,6 @@ namespace Crestron.SimplSharp.CrestronIO
 
     public class MemoryStream : System.IO.MemoryStream
     {
-        public MemoryStream()
-        {
-        }
-
-        public MemoryStream(byte[] buffer)
-            : base(buffer)
-        {
-        }
-
         public long Seek(long offset, SeekOrigin origin)
         {
             return base.Seek(offset, (System.IO.SeekOrigin)origin);
