@@ -7,7 +7,7 @@ using System.Threading.Tasks;
 
 namespace Tests
 {
-    /// <summary>A test's HTTP server on 127.0.0.1: /echo answers the request's body, /missing answers 404, others 200.</summary>
+    /// <summary>A test's HTTP server on 127.0.0.1: /echo answers the request's body, /missing answers 404, /gateway 504, others 200.</summary>
     public sealed class LoopbackServer : IDisposable
     {
         readonly HttpListener listener = new HttpListener();
@@ -51,6 +51,11 @@ namespace Tests
                 {
                     context.Response.StatusCode = 404;
                     answer = "not here";
+                }
+                if (context.Request.Url.AbsolutePath == "/gateway")
+                {
+                    context.Response.StatusCode = 504;
+                    answer = "too slow";
                 }
                 byte[] data = Encoding.UTF8.GetBytes(answer);
                 context.Response.OutputStream.Write(data, 0, data.Length);

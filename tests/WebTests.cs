@@ -53,6 +53,11 @@ namespace Tests
                 Assert.False(missing.Success);
                 Assert.Equal(404, missing.Code);
                 Assert.Equal("not here", missing.ErrorMessage);
+
+                HttpResponse timedOut = HttpRequestUtil.PerformRequest(Request(server.Url("/gateway"), RequestType.Get, ""));
+                Assert.False(timedOut.Success);
+                Assert.Equal(504, timedOut.Code);
+                Assert.Equal("too slow", timedOut.ErrorMessage);
             }
 
             HttpResponse none = HttpRequestUtil.PerformRequest(Request("http://127.0.0.1:" + LoopbackServer.FreePort() + "/", RequestType.Get, ""));
@@ -75,6 +80,10 @@ namespace Tests
                 HttpResponse missing = Await(callback => HttpRequestUtil.PerformRequestAsync(Request(server.Url("/missing"), RequestType.Get, ""), callback));
                 Assert.False(missing.Success);
                 Assert.Equal("not here", missing.ErrorMessage);
+
+                HttpResponse timedOut = Await(callback => HttpRequestUtil.PerformRequestAsync(Request(server.Url("/gateway"), RequestType.Get, ""), callback));
+                Assert.False(timedOut.Success);
+                Assert.Equal("too slow", timedOut.ErrorMessage);
             }
 
             HttpRequest lost = Request("http://127.0.0.1:" + LoopbackServer.FreePort() + "/", RequestType.Get, "");

@@ -49,10 +49,11 @@ namespace ZENLETIX.SimplSharp.Library.Web.Http
                 }
 
                 // Async Dispatch
-                client.DispatchAsyncEx(request, OnTransferResponse, briefcase);
+                client.DispatchAsyncEx(request, (clientResponse, error, state) => { OnTransferResponse(clientResponse, error, state); client.Dispose(); }, briefcase);
             }
             catch (HttpException exc)
             {
+                client.Dispose();
                 response.Success = false;
                 response.Code = int.MinValue;
 
@@ -68,6 +69,7 @@ namespace ZENLETIX.SimplSharp.Library.Web.Http
             }
             catch (Exception exc)
             {
+                client.Dispose();
                 response.Success = false;
                 response.Code = int.MinValue;
                 response.Data = string.Empty;
@@ -82,12 +84,13 @@ namespace ZENLETIX.SimplSharp.Library.Web.Http
         static void OnTransferResponse(HttpClientResponse response, HTTP_CALLBACK_ERROR error, Object UserState)
         {
             HttpResponse httpResponse = new HttpResponse();
+            bool callbackInvoked = false;
 
             try
             {
                 if (error == HTTP_CALLBACK_ERROR.COMPLETED) // No Errors Reported
                 {
-                    if ((response.Code & 200) == 200) // 200 OK Response
+                    if (response.Code == 200) // 200 OK Response
                     {
                         using (StreamReader streamReader = new StreamReader(response.ContentStream))
                         {
@@ -102,6 +105,7 @@ namespace ZENLETIX.SimplSharp.Library.Web.Http
 
                                 httpResponse.UserState = briefcase.UserState;
 
+                                callbackInvoked = true;
                                 if (briefcase.Callback != null)
                                     briefcase.Callback(httpResponse);
                             }
@@ -118,7 +122,7 @@ namespace ZENLETIX.SimplSharp.Library.Web.Http
                             {
                                 short responseCode = short.Parse(match.Groups["responseCode"].Value);
 
-                                if ((responseCode & 200) == 200) // 200 OK Response
+                                if (responseCode == 200) // 200 OK Response
                                 {
                                     strResponse = strResponse.Substring(strResponse.IndexOf("\r\n\r\n") + "\r\n\r\n".Length);
 
@@ -143,6 +147,25 @@ namespace ZENLETIX.SimplSharp.Library.Web.Http
 
                                     httpResponse.UserState = briefcase.UserState;
 
+                                    callbackInvoked = true;
+                                    if (briefcase.Callback != null)
+                                        briefcase.Callback(httpResponse);
+                                }
+                            }
+                            else // No status line after the 100 Continue Response
+                            {
+                                httpResponse.Success = false;
+                                httpResponse.Code = response.Code;
+                                httpResponse.Data = string.Empty;
+                                httpResponse.ErrorMessage = strResponse;
+
+                                if (UserState is HttpRequestBriefcase)
+                                {
+                                    HttpRequestBriefcase briefcase = (HttpRequestBriefcase)UserState;
+
+                                    httpResponse.UserState = briefcase.UserState;
+
+                                    callbackInvoked = true;
                                     if (briefcase.Callback != null)
                                         briefcase.Callback(httpResponse);
                                 }
@@ -164,6 +187,7 @@ namespace ZENLETIX.SimplSharp.Library.Web.Http
 
                                 httpResponse.UserState = briefcase.UserState;
 
+                                callbackInvoked = true;
                                 if (briefcase.Callback != null)
                                     briefcase.Callback(httpResponse);
                             }
@@ -173,7 +197,7 @@ namespace ZENLETIX.SimplSharp.Library.Web.Http
                 else
                 {
                     httpResponse.Success = false;
-                    httpResponse.Code = response.Code;
+                    httpResponse.Code = response != null ? response.Code : int.MinValue;
                     httpResponse.Data = string.Empty;
                     httpResponse.ErrorMessage = string.Format("HTTP_CALLBACK_ERROR[ {0} ]", error.ToString());
 
@@ -183,6 +207,7 @@ namespace ZENLETIX.SimplSharp.Library.Web.Http
 
                         httpResponse.UserState = briefcase.UserState;
 
+                        callbackInvoked = true;
                         if (briefcase.Callback != null)
                             briefcase.Callback(httpResponse);
                     }
@@ -201,7 +226,7 @@ namespace ZENLETIX.SimplSharp.Library.Web.Http
                     httpResponse.ErrorMessage = string.Format("HTTP_CALLBACK_ERROR[ {0} ]", exc.Message);
                     httpResponse.UserState = briefcase.UserState;
 
-                    if (briefcase.Callback != null)
+                    if (briefcase.Callback != null && !callbackInvoked)
                         briefcase.Callback(httpResponse);
                 }
             }
@@ -240,7 +265,7 @@ namespace ZENLETIX.SimplSharp.Library.Web.Http
 
                             HttpClientResponse responseResult = client.Dispatch(request);
 
-                            if ((responseResult.Code & 200) == 200)
+                            if (responseResult.Code == 200)
                             {
                                 using (StreamReader streamReader = new StreamReader(responseResult.ContentStream))
                                 {

@@ -59,10 +59,11 @@ namespace ZENLETIX.SimplSharp.Library.Web.Https
                 }
 
                 // Async Dispatch
-                client.DispatchAsyncEx(request, OnTransferResponse, briefcase);
+                client.DispatchAsyncEx(request, (clientResponse, error, state) => { OnTransferResponse(clientResponse, error, state); client.Dispose(); }, briefcase);
             }
             catch (HttpException exc)
             {
+                client.Dispose();
                 response.Success = false;
                 response.Code = int.MinValue;
 
@@ -78,6 +79,7 @@ namespace ZENLETIX.SimplSharp.Library.Web.Https
             }
             catch (Exception exc)
             {
+                client.Dispose();
                 response.Success = false;
                 response.Code = int.MinValue;
                 response.Data = string.Empty;
@@ -92,12 +94,13 @@ namespace ZENLETIX.SimplSharp.Library.Web.Https
         static void OnTransferResponse(HttpsClientResponse response, HTTPS_CALLBACK_ERROR error, Object UserState)
         {
             HttpResponse httpResponse = new HttpResponse();
+            bool callbackInvoked = false;
 
             try
             {
                 if (error == HTTPS_CALLBACK_ERROR.COMPLETED) // No Errors Reported
                 {
-                    if ((response.Code & 200) == 200) // 200 OK Response
+                    if (response.Code == 200) // 200 OK Response
                     {
                         using (StreamReader streamReader = new StreamReader(response.ContentStream))
                         {
@@ -112,6 +115,7 @@ namespace ZENLETIX.SimplSharp.Library.Web.Https
 
                                 httpResponse.UserState = briefcase.UserState;
 
+                                callbackInvoked = true;
                                 if (briefcase.Callback != null)
                                     briefcase.Callback(httpResponse);
                             }
@@ -128,7 +132,7 @@ namespace ZENLETIX.SimplSharp.Library.Web.Https
                             {
                                 short responseCode = short.Parse(match.Groups["responseCode"].Value);
 
-                                if ((responseCode & 200) == 200) // 200 OK Response
+                                if (responseCode == 200) // 200 OK Response
                                 {
                                     strResponse = strResponse.Substring(strResponse.IndexOf("\r\n\r\n") + "\r\n\r\n".Length);
 
@@ -153,6 +157,25 @@ namespace ZENLETIX.SimplSharp.Library.Web.Https
 
                                     httpResponse.UserState = briefcase.UserState;
 
+                                    callbackInvoked = true;
+                                    if (briefcase.Callback != null)
+                                        briefcase.Callback(httpResponse);
+                                }
+                            }
+                            else // No status line after the 100 Continue Response
+                            {
+                                httpResponse.Success = false;
+                                httpResponse.Code = response.Code;
+                                httpResponse.Data = string.Empty;
+                                httpResponse.ErrorMessage = strResponse;
+
+                                if (UserState is HttpRequestBriefcase)
+                                {
+                                    HttpRequestBriefcase briefcase = (HttpRequestBriefcase)UserState;
+
+                                    httpResponse.UserState = briefcase.UserState;
+
+                                    callbackInvoked = true;
                                     if (briefcase.Callback != null)
                                         briefcase.Callback(httpResponse);
                                 }
@@ -174,6 +197,7 @@ namespace ZENLETIX.SimplSharp.Library.Web.Https
 
                                 httpResponse.UserState = briefcase.UserState;
 
+                                callbackInvoked = true;
                                 if (briefcase.Callback != null)
                                     briefcase.Callback(httpResponse);
                             }
@@ -183,7 +207,7 @@ namespace ZENLETIX.SimplSharp.Library.Web.Https
                 else
                 {
                     httpResponse.Success = false;
-                    httpResponse.Code = response.Code;
+                    httpResponse.Code = response != null ? response.Code : int.MinValue;
                     httpResponse.Data = string.Empty;
                     httpResponse.ErrorMessage = string.Format("HTTPS_CALLBACK_ERROR[ {0} ]", error.ToString());
 
@@ -193,6 +217,7 @@ namespace ZENLETIX.SimplSharp.Library.Web.Https
 
                         httpResponse.UserState = briefcase.UserState;
 
+                        callbackInvoked = true;
                         if (briefcase.Callback != null)
                             briefcase.Callback(httpResponse);
                     }
@@ -211,7 +236,7 @@ namespace ZENLETIX.SimplSharp.Library.Web.Https
                     httpResponse.ErrorMessage = string.Format("HTTPS_CALLBACK_ERROR[ {0} ]", exc.Message);
                     httpResponse.UserState = briefcase.UserState;
 
-                    if (briefcase.Callback != null)
+                    if (briefcase.Callback != null && !callbackInvoked)
                         briefcase.Callback(httpResponse);
                 }
             }
@@ -253,7 +278,7 @@ namespace ZENLETIX.SimplSharp.Library.Web.Https
 
                             HttpsClientResponse responseResult = client.Dispatch(request);
 
-                            if ((responseResult.Code & 200) == 200)
+                            if (responseResult.Code == 200)
                             {
                                 using (StreamReader streamReader = new StreamReader(responseResult.ContentStream))
                                 {
