@@ -135,6 +135,7 @@ namespace Tests
             Assert.Equal(5, queue.Count);
             Assert.Equal(2, queue.QueueCount(1));
             Assert.Equal("z", queue.Dequeue(2));
+            Assert.Null(queue.Dequeue(2));
             queue.Clear(0);
             Assert.Equal("a", queue.Dequeue());
             Assert.Equal("b", queue.Dequeue());

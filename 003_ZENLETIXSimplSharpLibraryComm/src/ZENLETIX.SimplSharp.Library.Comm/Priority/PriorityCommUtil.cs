@@ -243,7 +243,9 @@ namespace ZENLETIX.SimplSharp.Library.Comm.Priority
             if ( getRetryCount () < RetryFailCount )
             {
                 tryAgain                        = true;
+                myLock.Enter ();
                 myQueue.EnqueueFirst ( LastMessage );
+                myLock.Leave ();
             }
             if ( !tryAgain ) resetRetryCount ();
             locked                              = false;
@@ -394,7 +396,7 @@ namespace ZENLETIX.SimplSharp.Library.Comm.Priority
 
         private void OnHeartbeatEvent ( object callback )
         {
-            if ( heartbeatTimer != null )
+            if ( heartbeatTimer != null && listener != null )
             {
                 heartbeatTimer.Reset ( listener.GetHeartbeatTime () );
                 if ( listener != null ) listener.SendHeartbeat ();
@@ -460,13 +462,13 @@ namespace ZENLETIX.SimplSharp.Library.Comm.Priority
 
         public void Dispose ()
         {
-            myQueue                             = null;
-            listener                            = null;
-            myLock                              = null;
             stopResponseTimer ();
             StopHeartbeatTimer ();
             StopReconnectionTimer ();
             StopDequeuePacerTimer ();
+            myQueue                             = null;
+            listener                            = null;
+            myLock                              = null;
         }
     }
 }

@@ -87,7 +87,7 @@ namespace ZENLETIX.SimplSharp.Library.Comm.Priority
         /// <returns></returns>
         public T Dequeue ( ushort Priority )
         {
-            if ( myQueues.Count > Priority )                    return myQueues[Priority].Dequeue ();
+            if ( myQueues.Count > Priority && myQueues[Priority].Count > 0 ) return myQueues[Priority].Dequeue ();
             return default(T);
         }
 
