@@ -100,17 +100,20 @@ namespace Example
             string[] words = line.Trim().Split(new[] { ' ' }, 3);
             object target;
             components.TryGetValue(words.Length > 1 ? words[1] : string.Empty, out target);
+            string[] pin = words.Length == 3 ? words[2].Split(' ') : new string[0];
+            ushort value;
+            int level;
 
-            if (words[0] == "set" && words.Length == 3 && target is AnalogVariableComponent)
-                ((AnalogVariableComponent)target).UpdateValue(ushort.Parse(words[2]));
+            if (words[0] == "set" && words.Length == 3 && target is AnalogVariableComponent && ushort.TryParse(words[2], out value))
+                ((AnalogVariableComponent)target).UpdateValue(value);
             else if (words[0] == "set" && words.Length == 3 && target is SerialVariableComponent)
                 ((SerialVariableComponent)target).UpdateValue(words[2]);
             else if (words[0] == "trigger" && target is EventComponent)
                 ((EventComponent)target).TriggerEvent();
             else if (words[0] == "log" && words.Length == 3 && target is LogComponent)
                 ((LogComponent)target).SubmitLog(words[2]);
-            else if (words[0] == "pin" && words.Length == 3)
-                new PinCheck(words[1], words[2].Split(' ')[0], (PinAccessTypes)int.Parse(words[2].Split(' ')[1]), print).Send(Processor);
+            else if (words[0] == "pin" && pin.Length == 2 && int.TryParse(pin[1], out level))
+                new PinCheck(words[1], pin[0], (PinAccessTypes)level, print).Send(Processor);
             else if (words[0] == "disconnect")
                 Processor.Disconnect();
             else if (words[0] == "connect")

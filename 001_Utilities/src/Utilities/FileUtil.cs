@@ -27,7 +27,7 @@ namespace ZENLETIX.SimplSharp.Library.File.Utilities
 			return string.Empty;
 		}
 
-		public static void WriteFile(string path, string str)
+		public static bool WriteFile(string path, string str)
 		{
 			try
 			{
@@ -39,11 +39,15 @@ namespace ZENLETIX.SimplSharp.Library.File.Utilities
 					sw.Flush();
 					sw.Close();
 				}
+
+				return true;
 			}
 			catch { }
+
+			return false;
 		}
 
-		public static void WriteFile(string path, byte[] Data, int Index, int Length)
+		public static bool WriteFile(string path, byte[] Data, int Index, int Length)
 		{
 			try
 			{
@@ -53,8 +57,12 @@ namespace ZENLETIX.SimplSharp.Library.File.Utilities
 					bw.Write(Data, Index, Length);
 					bw.Flush();
 				}
+
+				return true;
 			}
 			catch { }
+
+			return false;
 		}
 	}
 }

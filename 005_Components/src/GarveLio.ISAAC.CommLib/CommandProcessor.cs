@@ -291,14 +291,22 @@ namespace GarveLio.ISAAC.CommLib
 		    {
 		        List<IsaacResponseValues<List<ScheduleResponseBody>>> values = (List<IsaacResponseValues<List<ScheduleResponseBody>>>)parsedResponse;
 		        
-		        if (Schedule != null) Schedule.Clear();
-		        
-		        foreach (IsaacResponseValues<List<ScheduleResponseBody>> r in values)
+		        try
 		        {
-		            if (r.Values != null)
+		            scheduleLock.Enter();
+		            if (Schedule != null) Schedule.Clear();
+		            
+		            foreach (IsaacResponseValues<List<ScheduleResponseBody>> r in values)
 		            {
-		                Schedule.AddRange(r.Values);
+		                if (r.Values != null)
+		                {
+		                    Schedule.AddRange(r.Values);
+		                }
 		            }
+		        }
+		        finally
+		        {
+		            scheduleLock.Leave();
 		        }
 		    }
 		    else if (parsedResponse is VariableInfo)
@@ -630,6 +638,7 @@ namespace GarveLio.ISAAC.CommLib
 		{
 		    try
 		    {
+    			StopUpdateTimer();
     			if (commUtil != null)
     			{
     			    commUtil.Dispose();

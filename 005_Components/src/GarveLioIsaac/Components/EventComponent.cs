@@ -95,10 +95,11 @@ namespace GarveLio.ISAAC.CommLib.Components
 
         public void TriggerEvent()
         {
-            if (this.eventHandler != null)
+            EventHandler trigger = this.eventHandler;
+            if (trigger != null)
             {
                 //Invoke the event
-                this.eventHandler(this, new EventArgs());
+                trigger(this, new EventArgs());
                 this.LastTriggeredTime = DateTime.Now;
             }
         }
@@ -113,8 +114,9 @@ namespace GarveLio.ISAAC.CommLib.Components
          private void processIntializationChange(bool state)
         {
             //Invoke the event
-            if (this.handler != null) 
-                this.handler(this, new InitializationEventArgs(CrestronSimplPlusHelper.ToCrestronBool(state)));
+            InitializationEventHandler initialization = this.handler;
+            if (initialization != null) 
+                initialization(this, new InitializationEventArgs(CrestronSimplPlusHelper.ToCrestronBool(state)));
         }
 
         private void updateInitializationChange()
