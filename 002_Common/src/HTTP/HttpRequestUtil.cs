@@ -140,17 +140,6 @@ namespace ZENLETIX.SimplSharp.Library.Web.Http
                                     httpResponse.Data = string.Empty;
                                     httpResponse.ErrorMessage = strResponse;
                                 }
-
-                                if (UserState is HttpRequestBriefcase)
-                                {
-                                    HttpRequestBriefcase briefcase = (HttpRequestBriefcase)UserState;
-
-                                    httpResponse.UserState = briefcase.UserState;
-
-                                    callbackInvoked = true;
-                                    if (briefcase.Callback != null)
-                                        briefcase.Callback(httpResponse);
-                                }
                             }
                             else // No status line after the 100 Continue Response
                             {
@@ -158,17 +147,17 @@ namespace ZENLETIX.SimplSharp.Library.Web.Http
                                 httpResponse.Code = response.Code;
                                 httpResponse.Data = string.Empty;
                                 httpResponse.ErrorMessage = strResponse;
+                            }
 
-                                if (UserState is HttpRequestBriefcase)
-                                {
-                                    HttpRequestBriefcase briefcase = (HttpRequestBriefcase)UserState;
+                            if (UserState is HttpRequestBriefcase)
+                            {
+                                HttpRequestBriefcase briefcase = (HttpRequestBriefcase)UserState;
 
-                                    httpResponse.UserState = briefcase.UserState;
+                                httpResponse.UserState = briefcase.UserState;
 
-                                    callbackInvoked = true;
-                                    if (briefcase.Callback != null)
-                                        briefcase.Callback(httpResponse);
-                                }
+                                callbackInvoked = true;
+                                if (briefcase.Callback != null)
+                                    briefcase.Callback(httpResponse);
                             }
                         }
                     }

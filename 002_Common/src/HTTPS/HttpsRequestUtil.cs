@@ -150,17 +150,6 @@ namespace ZENLETIX.SimplSharp.Library.Web.Https
                                     httpResponse.Data = string.Empty;
                                     httpResponse.ErrorMessage = strResponse;
                                 }
-
-                                if (UserState is HttpRequestBriefcase)
-                                {
-                                    HttpRequestBriefcase briefcase = (HttpRequestBriefcase)UserState;
-
-                                    httpResponse.UserState = briefcase.UserState;
-
-                                    callbackInvoked = true;
-                                    if (briefcase.Callback != null)
-                                        briefcase.Callback(httpResponse);
-                                }
                             }
                             else // No status line after the 100 Continue Response
                             {
@@ -168,17 +157,17 @@ namespace ZENLETIX.SimplSharp.Library.Web.Https
                                 httpResponse.Code = response.Code;
                                 httpResponse.Data = string.Empty;
                                 httpResponse.ErrorMessage = strResponse;
+                            }
 
-                                if (UserState is HttpRequestBriefcase)
-                                {
-                                    HttpRequestBriefcase briefcase = (HttpRequestBriefcase)UserState;
+                            if (UserState is HttpRequestBriefcase)
+                            {
+                                HttpRequestBriefcase briefcase = (HttpRequestBriefcase)UserState;
 
-                                    httpResponse.UserState = briefcase.UserState;
+                                httpResponse.UserState = briefcase.UserState;
 
-                                    callbackInvoked = true;
-                                    if (briefcase.Callback != null)
-                                        briefcase.Callback(httpResponse);
-                                }
+                                callbackInvoked = true;
+                                if (briefcase.Callback != null)
+                                    briefcase.Callback(httpResponse);
                             }
                         }
                     }
