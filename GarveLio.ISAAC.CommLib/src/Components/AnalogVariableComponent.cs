@@ -23,8 +23,7 @@ namespace GarveLio.ISAAC.CommLib.Components
             {
                 try
                 {
-                    var value = ushort.Parse(base.LastValue);
-                    return value;
+                    return ushort.Parse(base.LastValue);
                 }
                 catch
                 {
@@ -50,7 +49,7 @@ namespace GarveLio.ISAAC.CommLib.Components
 
         protected override void CreateVariable()
         {
-            this.listener.Enqueue(this, GarveLio.ISAAC.CommLib.IsaacSupport.ProtocolUtil.CreateVariable(this.listener.IPAddress, this.listener.ModuleId, this.ExternalRef, this.DisplayName, this.Description, VariableTypes.Analog));
+            this.listener.Enqueue(this, ProtocolUtil.CreateVariable(this.listener.IPAddress, this.listener.ModuleId, this.ExternalRef, this.DisplayName, this.Description, VariableTypes.Analog));
         }
     }
 }

@@ -113,8 +113,7 @@ namespace GarveLio.ISAAC.CommLib.Components
 
                     if (str.Contains(","))
                     {
-                        strArray = str.Split(',').ToList();
-                        return strArray;
+                        return str.Split(',').ToList();
                     }
 
                     strArray.Add(str);

@@ -49,7 +49,7 @@ namespace GarveLio.ISAAC.CommLib.Components
 
         protected override void CreateVariable()
         {
-            this.listener.Enqueue(this, GarveLio.ISAAC.CommLib.IsaacSupport.ProtocolUtil.CreateVariable(this.listener.IPAddress, this.listener.ModuleId, this.ExternalRef, this.DisplayName, this.Description, VariableTypes.Serial));
+            this.listener.Enqueue(this, ProtocolUtil.CreateVariable(this.listener.IPAddress, this.listener.ModuleId, this.ExternalRef, this.DisplayName, this.Description, VariableTypes.Serial));
         }
     }
 }

@@ -63,7 +63,7 @@ namespace ZENLETIX.SimplSharp.Library.Components.States
 
         public override void UpdateState(string value)
         {
-            bool current = (System.Convert.ToUInt16(value) > 0 ? true : false);
+            bool current = System.Convert.ToUInt16(value) > 0;
 
             if (!this.State.HasValue || !current.Equals(this.State))
             {
