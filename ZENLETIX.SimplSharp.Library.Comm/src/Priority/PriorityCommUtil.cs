@@ -243,9 +243,15 @@ namespace ZENLETIX.SimplSharp.Library.Comm.Priority
             if ( getRetryCount () < RetryFailCount )
             {
                 tryAgain                        = true;
-                myLock.Enter ();
-                myQueue.EnqueueFirst ( LastMessage );
-                myLock.Leave ();
+                try
+                {
+                    myLock.Enter ();
+                    myQueue.EnqueueFirst ( LastMessage );
+                }
+                finally
+                {
+                    myLock.Leave ();
+                }
             }
             if ( !tryAgain ) resetRetryCount ();
             locked                              = false;
